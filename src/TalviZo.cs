@@ -707,7 +707,7 @@ namespace TalviZo
 
         internal static void DeRegisterFile(string fileName)
         {
-            Process.Start("regsvr32.exe", $"/u /s \"{fileName}\"");
+            Process.Start("regsvr32.exe", $"/u /s \"{fileName}\"").WaitForExit();
         }
 
         internal static void DeleteInstallationFiles(Dictionary<string, object> files)

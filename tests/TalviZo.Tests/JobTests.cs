@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -31,6 +34,37 @@ namespace TalviZo.Tests
                 Assert.Contains(File.ReadAllLines(LogFile), l => l.EndsWith("[INFO]\tUninstall Unnecessary"));
                 Assert.Empty(QuarevoLogger.MessageQueue);
             }
+        }
+
+        [Fact]
+        public void InstallUnregistersTheOldUserZipTraceFilesBeforeMovingTheFolder()
+        {
+            // A regsvr32 that takes a moment, then notes each file it is asked to unregister and can still find.
+            File.WriteAllText("regsvr32.exe", "#!/bin/sh\nsleep 0.5\n[ -e \"$3\" ] && echo \"$3\" >> unregistered\n");
+            Process.Start("chmod", "+x regsvr32.exe").WaitForExit();
+            var oldPath = Environment.GetEnvironmentVariable("PATH");
+            var oldUserPath = InstallComponents.UserZiptracePath;
+            var oldUserFiles = InstallComponents.UserZiptraceFiles;
+            var userPath = Path.Combine(Folder, "ZipTrc");
+            var ocx = Path.Combine(userPath, "Log4X.ocx");
+            Directory.CreateDirectory(userPath);
+            File.WriteAllText(ocx, "");
+            try
+            {
+                Environment.SetEnvironmentVariable("PATH", Folder + ":" + oldPath);
+                InstallComponents.UserZiptracePath = userPath;
+                InstallComponents.UserZiptraceFiles = new List<string> { ocx };
+                ClickOnShownForm("installButton").Dispose();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", oldPath);
+                InstallComponents.UserZiptracePath = oldUserPath;
+                InstallComponents.UserZiptraceFiles = oldUserFiles;
+            }
+
+            Assert.Equal(new[] { ocx }, File.ReadAllLines("unregistered"));
+            Assert.True(Directory.Exists(userPath + ".OLD"));
         }
 
         [Fact]
