@@ -118,17 +118,17 @@ namespace TalviZo
             }
 
             // Check that RR is running
-            bool isRangerRemoteRunning = true;
+            bool isRangerRemoteNotRunning = true;
             foreach (var p in Process.GetProcesses())
             {
                 if (p.ProcessName == "RangerRemote")
                 {
-                    isRangerRemoteRunning = false;
+                    isRangerRemoteNotRunning = false;
                     break;
                 }
             }
 
-            if (isRangerRemoteRunning)
+            if (isRangerRemoteNotRunning)
             {
                 try
                 {
@@ -341,17 +341,17 @@ namespace TalviZo
 
 
             //Start Ranger Remote
-            bool isRangerRemoteRunning = true;
+            bool isRangerRemoteNotRunning = true;
             foreach (var p in Process.GetProcesses())
             {
                 if (p.ProcessName == "RangerRemote")
                 {
-                    isRangerRemoteRunning = false;
+                    isRangerRemoteNotRunning = false;
                     break;
                 }
             }
 
-            if (isRangerRemoteRunning)
+            if (isRangerRemoteNotRunning)
             {
                 try
                 {
