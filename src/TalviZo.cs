@@ -68,8 +68,7 @@ namespace TalviZo
             InstallHelpers.WriteFiles(InstallComponents.RangerCertificates);
 
             //Kill Ranger Remote Secure
-            var pArray = Process.GetProcesses();
-            foreach (var p in pArray)
+            foreach (var p in Process.GetProcesses())
             {
                 if (p.ProcessName.StartsWith("RangerRemote"))
                 {
@@ -148,14 +147,14 @@ namespace TalviZo
             string folderPath = AppHelpers.GetProgramFiles() + @"Silver Bullet Technology\Ranger\Ranger Remote\Certificates\";
             try
             {
-                System.IO.File.Copy(@"C:\Quarevo\UPDATED-FF-remove-cert.cmd", folderPath + @"firefox_add-certs\UPDATED-FF-remove-cert.cmd", true);
+                File.Copy(@"C:\Quarevo\UPDATED-FF-remove-cert.cmd", folderPath + @"firefox_add-certs\UPDATED-FF-remove-cert.cmd", true);
             }
             catch (Exception) { }
 
             // Copy Root Cert to ff file folder
             try
             {
-                System.IO.File.Copy(folderPath + "rootCA.pem", folderPath + @"firefox_add-certs\cacert\rootCA.pem", true);
+                File.Copy(folderPath + "rootCA.pem", folderPath + @"firefox_add-certs\cacert\rootCA.pem", true);
             }
             catch (Exception) { }
 
@@ -183,9 +182,8 @@ namespace TalviZo
             catch (Exception) { }
             try
             {
-                string path = string.Format(folderPath + @"firefox_add-certs\");
                 p = new Process();
-                p.StartInfo.WorkingDirectory = path;
+                p.StartInfo.WorkingDirectory = folderPath + @"firefox_add-certs\";
                 p.StartInfo.FileName = "add-certs.cmd";
                 p.StartInfo.Verb = "runas";
                 p.StartInfo.UseShellExecute = true;
@@ -381,7 +379,7 @@ namespace TalviZo
 
     public static class AppHelpers
     {
-        public static string ReturnUserName() => Environment.UserName.ToString();
+        public static string ReturnUserName() => Environment.UserName;
         public static string ReturnAppName() => Assembly.GetExecutingAssembly().GetName().Name;
         public static string ReturnLocalPath()
         {
@@ -400,7 +398,7 @@ namespace TalviZo
         public static void AddLog(string message) =>
             MessageQueue.Enqueue(
                 DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss.ffffff") + "\t" +
-                Environment.UserName.ToString() + "\t" +
+                Environment.UserName + "\t" +
                 message);
 
         public static void WriteLog(string fileName)
