@@ -275,9 +275,9 @@ namespace TalviZo
 
         private void InstallDesktopLinks()
         {
-            foreach (var dpi in InstallComponents.DesktopLinkInstallers.Keys)
+            foreach (var desktopLinkInstaller in InstallComponents.DesktopLinkInstallers.Keys)
             {
-                InstallHelpers.RunExeFile(dpi);
+                InstallHelpers.RunExeFile(desktopLinkInstaller);
             }
         }
 
