@@ -6,7 +6,7 @@ using Xunit;
 
 namespace TalviZo.Tests
 {
-    public class RuleTests : TempFolder
+    public class HelperTests : TempFolder
     {
         [Fact]
         public void WriteFilesWritesBytesAndTextSkipsMissingFoldersAndReportsOtherTypes()

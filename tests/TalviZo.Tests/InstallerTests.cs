@@ -11,7 +11,7 @@ using Xunit;
 
 namespace TalviZo.Tests
 {
-    public class JobTests : TempFolder
+    public class InstallerTests : TempFolder
     {
         private static string LogFile => AppHelpers.ReturnLocalPath() + AppHelpers.ReturnAppName() + ".log";
 
